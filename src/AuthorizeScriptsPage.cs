@@ -126,7 +126,7 @@ namespace priroVan
                 HeightRequest = 200,
                 WidthRequest = 400
             };
-            ImgWelcomeImage.Source = ImageSource.FromResource("priroVan.Assets.welcome_image.png", null);
+            ImgWelcomeImage.Source = ImageSource.FromResource("priroVan.Assets.welcome_image.png");
 
             LblRefresh = new Label { Text = "Refresh Authorized Scripts", VerticalTextAlignment = TextAlignment.Center, HorizontalTextAlignment = TextAlignment.Center };
             // The legal notice label is built only when there is text for it. Every later use

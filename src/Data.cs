@@ -4,13 +4,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.SqlClient;
 
-using Android.Webkit;
-using Android.Media;
 using Android.Content;
 using Android.OS;
 using Android.App;
-using Android.Util;
-using Java.Util;
 
 using Xamarin.Forms;
 using Mono.Data.Sqlite;

@@ -588,7 +588,7 @@ namespace priroVan
 		} /* MultiSelectItemChosen */
 
 
-		public void SelectFromList(string popupID, string title, List<SelectableItem> items, bool multiSelect, int widthReq)
+		public void SelectFromList(string popupID, string title, List<SelectableItem> items, bool multiSelect, int widthReq = 200)
 		{
 			Console.WriteLine("ID: " + popupID + " Title: " + title + " ");
 

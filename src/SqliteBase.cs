@@ -1,7 +1,5 @@
 using Android.Content;
 using Android.Widget;
-using Android.Database;
-using Android.Database.Sqlite;
 using Xamarin.Forms;
 
 using System;
@@ -331,7 +329,7 @@ namespace priroVan
 		}
 
 
-		public string GetDataBaseSetting(string key, string defVal, bool doNotObfuscate = false)
+		public string GetDataBaseSetting(string key, string defVal = "", bool doNotObfuscate = false)
 		{
 			AppData ad = AppData.Instance;
 			bool encrypt = false;

@@ -5,7 +5,11 @@ using Android.Widget;
 using priroVan.Droid.LORRIRIA;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using Button = Android.Widget.Button;
 using Color = Android.Graphics.Color;
+
+[assembly: ResolutionGroupName("MyLines")]
+[assembly: ExportEffect(typeof(ButtonEffect), "ButtonEffect")]
 
 namespace priroVan.Droid.LORRIRIA
 {

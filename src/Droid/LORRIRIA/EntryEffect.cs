@@ -6,6 +6,8 @@ using priroVan.Droid.LORRIRIA;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportEffect(typeof(EntryEffect), "EntryEffect")]
+
 namespace priroVan.Droid.LORRIRIA
 {
     /// <summary>
