@@ -279,7 +279,8 @@ namespace Device
 			}
 			foreach (AlertArguments alert in AndroidPlatform.Alerts.Take(1))
 			{
-				screen.WriteLine($"alert: {alert.Title} | {alert.Message?.Replace("\n", " / ")} | [{alert.Accept}]" + (alert.Cancel == null ? "" : $" [{alert.Cancel}]"));
+				string buttons = string.Concat(new[] { alert.Accept, alert.Cancel }.Where(b => b != null).Select(b => " [" + b + "]"));
+				screen.WriteLine($"alert: {alert.Title} | {alert.Message?.Replace("\n", " / ")} |" + buttons);
 			}
 			for (; urisShown < AndroidPlatform.OpenedUris.Count; urisShown++)
 			{
