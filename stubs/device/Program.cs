@@ -261,7 +261,7 @@ namespace Device
 						screen.WriteLine($"slider {++sliders}: " + v.GetType().GetProperty("Value").GetValue(v));
 						break;
 					case ProgressBar bar:
-						screen.WriteLine($"progress: {(int)(bar.Progress * 100)}%");
+						screen.WriteLine($"progress: {Math.Round(bar.Progress * 100)}%");
 						break;
 					case ActivityIndicator spinner when spinner.IsRunning:
 						screen.WriteLine("activity: running");
