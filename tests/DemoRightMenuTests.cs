@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Xunit;
 
@@ -60,6 +61,14 @@ namespace Tests
 			Assert.Contains("alert: Info | Developer mode ended | [OK]", screens[8]);
 			Assert.DoesNotContain("Demo Right Menu", screens[10]);
 			Assert.StartsWith("==== Welcome ====", Phone.Run(data)[0]);
+		}
+
+		[Fact]
+		public void DivideByZeroCrashesTheApp()
+		{
+			Exception crash = Assert.ThrowsAny<Exception>(() => Phone.Run(Phone.NewDataFolder(), OnDemoPage("tap Divide by Zero")));
+
+			Assert.Contains("System.DivideByZeroException", crash.Message);
 		}
 
 		[Fact]

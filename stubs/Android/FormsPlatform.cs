@@ -75,7 +75,7 @@ namespace Xamarin.Forms.Platform.Android
 		}
 
 		/// <summary>A native view exists for each element that comes on screen, which makes it platform enabled.</summary>
-		public static void Enable(Element element)
+		static void Enable(Element element)
 		{
 			if (element is VisualElement visual)
 			{

@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using priroVan;
 using Xunit;
 
 namespace Tests
 {
-	public class CryptoAndDataTests
+	public class RulesTests
 	{
 		const string Key = "0123456789abcdef0123456789ABCDEF";
 
@@ -82,6 +83,17 @@ namespace Tests
 			pd.SaveScriptsToDatabase(new List<ScriptInfo>());
 
 			Assert.Empty(Phone.Open(data).Scripts);
+		}
+
+		[Fact]
+		public void FormsInitRegistersTheAppsEffectsUnderMyLines()
+		{
+			var init = new Thread(() => Xamarin.Forms.Forms.Init(new priroVan.Droid.MainActivity(), null));
+			init.Start();
+			init.Join();
+
+			Assert.IsType<priroVan.Droid.LORRIRIA.ButtonEffect>(Xamarin.Forms.Effect.Resolve("MyLines.ButtonEffect"));
+			Assert.IsType<priroVan.Droid.LORRIRIA.EntryEffect>(Xamarin.Forms.Effect.Resolve("MyLines.EntryEffect"));
 		}
 
 		[Fact]
