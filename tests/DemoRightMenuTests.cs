@@ -8,7 +8,7 @@ namespace Tests
 	public class DemoRightMenuTests
 	{
 		static string[] OnDemoPage(params string[] commands) =>
-			new[] { "menu", "tap Register Device", "type 1 testpage", "tap Register", "answer OK", "menu", "tap Demo Right Menu" }
+			Phone.DeveloperMode.Concat(new[] { "menu", "tap Demo Right Menu" })
 				.Concat(commands).ToArray();
 
 		[Fact]

@@ -7,8 +7,6 @@ namespace Tests
 	/// <summary>Jobs 1 to 9: the app on the device stand-in, with no service.</summary>
 	public class DeviceJobTests
 	{
-		const string DevMode = "menu\ntap Register Device\ntype 1 testpage\ntap Register\nanswer OK";
-
 		[Fact]
 		public void StartShowsLandingPageAndKeepsTheDeviceIdAcrossRuns()
 		{
@@ -92,7 +90,7 @@ namespace Tests
 		public void TestpageEntersDeveloperModeAndTheNextRunOpensOnLegal()
 		{
 			string data = Phone.NewDataFolder();
-			var screens = Phone.Run(data, DevMode.Split('\n').Concat(new[] { "menu" }).ToArray());
+			var screens = Phone.Run(data, Phone.DeveloperMode.Append("menu").ToArray());
 
 			Assert.Contains("alert: Info | Working in Developer Mode | [OK]", screens[4]);
 			Assert.Contains("row: Demo Right Menu", screens[6]);

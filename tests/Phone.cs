@@ -16,6 +16,9 @@ namespace Tests
 		static string Built(string project) =>
 			Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "bin"), Path.Combine("stubs", project, "bin")), project + ".dll");
 
+		/// <summary>What a person does to enter developer mode: register with the word testpage.</summary>
+		public static readonly string[] DeveloperMode = { "menu", "tap Register Device", "type 1 testpage", "tap Register", "answer OK" };
+
 		public static string NewDataFolder()
 		{
 			string dir = Path.Combine(Path.GetTempPath(), "priroVan-" + Guid.NewGuid().ToString("N"));
