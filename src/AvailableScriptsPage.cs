@@ -256,10 +256,9 @@ namespace priroVan
 					CommonExpirationDate = si.ExpirationDate;
 				else
 				{
-					if (si.ExpirationDate != CommonExpirationDate) // don't need to look any further
+					if (si.ExpirationDate != CommonExpirationDate) // no common date, but every script's IsDownloaded is still set
 					{
 						CommonExpirationDate = "";
-						break;
 					}
 				}
 			}

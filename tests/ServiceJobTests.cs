@@ -124,6 +124,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ScriptsWithDifferentDatesAreAllListedAsDownloaded()
+		{
+			string data = Registered(DateTime.Today,
+				new ScriptInfo { Code = "X1", ProductionName = "Play One", ExpirationDate = "2099-01-01" },
+				new ScriptInfo { Code = "X2", ProductionName = "Play Two", ExpirationDate = "2099-02-01" },
+				new ScriptInfo { Code = "X3", ProductionName = "Play Three", ExpirationDate = "2099-03-01" });
+			foreach (string code in new[] { "X1", "X2", "X3" })
+				File.WriteAllBytes(Path.Combine(data, "Scripts", code + ".zip"), Service.EncryptedScript(2));
+
+			var screens = Phone.Run(data, "menu", "tap Available Scripts", "tap Play Two", "wait 1000");
+
+			Assert.Contains("Play Two", screens[2]);
+			Assert.DoesNotContain("download.png", screens[2]);
+			Assert.Contains("==== Play Two ====", screens[4]);
+			Assert.Contains("label: 1 / 2", screens[4]);
+			Assert.True(File.Exists(Path.Combine(data, "Scripts", "X2.zip")));
+		}
+
+		[Fact]
 		public void CancelStopsTheDownloadAndRemovesThePartialFile()
 		{
 			var slow = new TcpListener(IPAddress.Loopback, 0);
