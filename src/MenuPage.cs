@@ -46,6 +46,11 @@ namespace priroVan
             {
                 _imageName = value;
                 rowImg.Source = ImageSource.FromResource(_imageName);
+                // An object initializer sets the image after the constructor has built the row.
+                if (_imageName != "" && _imageName != null && rowImg.Parent == null)
+                {
+                    ((StackLayout)View).Children.Insert(0, rowImg);
+                }
 
             }
         } 
@@ -122,18 +127,18 @@ namespace priroVan
             base.OnAppearing();
         }
         /// <summary>
-        /// Adds the demo entry only while the section holds fewer than seven cells.
+        /// Adds the demo entry once, and only while the section holds fewer than seven cells.
         /// </summary>
         public void AddDeveloperPage()
         {
-            if (MenuItems.Count < 7)
+            if (MenuDeveloperOptions == null && MenuItems.Count < 7)
             {
                 MenuDeveloperOptions = new MenuCell
                 {
                     Text = "Demo Right Menu",
                     Host = this,
                     MenuID = "mnuDemoRightMenu",
-                    RowImg = "mnuABout.png"
+                    RowImg = "priroVan.Assets.mnuAbout.png"
                 };
                 MenuItems.Add(MenuDeveloperOptions);
             }
@@ -257,7 +262,7 @@ namespace priroVan
                     Host = this,
                     MenuID = "mnuLegal"
                 };
-                item4.RowImg = "priroVan.Assets.mnuAbout.png";
+                item5.RowImg = "priroVan.Assets.mnuAbout.png";
                 MenuItems.Add(item5);
             }
             TableRoot tableRoot = new TableRoot("Table Root");

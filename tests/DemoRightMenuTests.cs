@@ -89,7 +89,7 @@ namespace Tests
 			Assert.Contains("alert: To Do | Not Implemented | [OK]", screens[18]);
 			Assert.Contains("button: [Cannot Exit Page]", screens[20]);
 			Assert.Contains("alert: Exit Check | Cannot leave page | [OK]", screens[22]);
-			Assert.Contains("row: About", screens[23]);
+			Assert.Contains("row: priroVan.Assets.mnuAbout.png  About", screens[23]);
 		}
 	}
 }

@@ -32,8 +32,9 @@ namespace Tests
 			var screens = Phone.Run(Phone.NewDataFolder(), "menu", "tap View Script", "menu", "tap Register Device", "menu", "tap Tutorial",
 				"menu", "tap About", "menu", "tap Legal");
 
-			Assert.Equal(new[] { "View Script", "Available Scripts", "Register Device", "Tutorial", "About", "Legal" },
-				screens[1].Split('\n').Where(l => l.StartsWith("row: ")).Select(l => l.Substring(5)));
+			Assert.Equal(new[] { "mnuAbout.png  View Script", "mnuDownloadScript.png  Available Scripts", "mnuWebSetup.png  Register Device",
+					"mnuAbout.png  Tutorial", "mnuAbout.png  About", "mnuAbout.png  Legal" },
+				screens[1].Split('\n').Where(l => l.StartsWith("row: ")).Select(l => l.Substring(5).Replace("priroVan.Assets.", "")));
 			Assert.StartsWith("tap View Script\n==== Available Scripts ====", screens[2]);
 			Assert.Contains("==== Register Device ====", screens[4]);
 			Assert.Contains("==== Tutorial ====", screens[6]);
@@ -93,7 +94,7 @@ namespace Tests
 			var screens = Phone.Run(data, Phone.DeveloperMode.Append("menu").ToArray());
 
 			Assert.Contains("alert: Info | Working in Developer Mode | [OK]", screens[4]);
-			Assert.Contains("row: Demo Right Menu", screens[6]);
+			Assert.Contains("row: priroVan.Assets.mnuAbout.png  Demo Right Menu", screens[6]);
 			string next = Phone.Run(data, "menu")[0];
 			Assert.StartsWith("==== Legal ====", next);
 		}

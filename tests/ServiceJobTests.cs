@@ -85,7 +85,7 @@ namespace Tests
 			var screens = Phone.Run(data, "menu", "tap Refresh Script List", "tap Refresh Script List", "wait 2000", "answer OK",
 				"tap Unregister Device", "answer Yes", "wait 2000");
 
-			Assert.Contains("row: Refresh Script List", screens[1]);
+			Assert.Contains("row: priroVan.Assets.mnuWebSetup.png  Refresh Script List", screens[1]);
 			Assert.Contains("==== Refresh Scripts ====", screens[2]);
 			Assert.Contains("field 1: \"ABC-123\" (Registration #)", screens[2]);
 			Assert.Contains("button: [Unregister Device]", screens[2]);
