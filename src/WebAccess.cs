@@ -235,7 +235,7 @@ namespace priroVan
 					}
 					if (sMsg != "")
 					{
-						_basePage.DisplayAlert ("Error", sMsg, "OK");
+						Device.BeginInvokeOnMainThread(() => _basePage.DisplayAlert ("Error", sMsg, "OK"));
 					}
 
 					return res;
@@ -262,7 +262,7 @@ namespace priroVan
 				};
 				return await (GetDownloadFileTask(url, progress));
 			}
-			catch (System.SystemException ex)
+			catch (Exception ex)
 			{
 				sMsg = "Exception: " + ex.Message;
 				res = false;
@@ -290,7 +290,7 @@ namespace priroVan
 				request.Version = System.Net.HttpVersion.Version10;
 				try
 				{
-					using (HttpResponseMessage httpResponse = await httpClient.SendAsync(request, HttpCompletionOption.ResponseContentRead).ConfigureAwait(false))
+					using (HttpResponseMessage httpResponse = await httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false))
 					{
 						if (!httpResponse.IsSuccessStatusCode)
 						{
@@ -301,7 +301,7 @@ namespace priroVan
 						var mediaFileName = serviceParams["ScriptCode"]+ ".epf";
 						string destFileName = AppData.Instance.PathScripts + "/" + mediaFileName;
 						System.Console.WriteLine("destFileName : " + destFileName);
-						var fileStream = new FileStream(destFileName, FileMode.Create, FileAccess.Write);
+						using var fileStream = new FileStream(destFileName, FileMode.Create, FileAccess.Write);
 						var fs = fileStream.Length;
 
 						using (Stream responseStream = await httpResponse.Content.ReadAsStreamAsync())

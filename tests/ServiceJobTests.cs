@@ -181,6 +181,16 @@ namespace Tests
 		}
 
 		[Fact]
+		public void UnreachableServiceAtTheServerCheckIsReported()
+		{
+			string data = Phone.NewDataFolder();
+			Phone.Register(data, $"http://127.0.0.1:{Phone.FreePort()}/EP_Service.svc/", Service.Key, DateTime.Today, Tempest);
+			var screens = Phone.Run(data, "wait 1000");
+
+			Assert.Contains("alert: Error | Exception: Connection refused", screens[1]);
+		}
+
+		[Fact]
 		public void ScriptNearItsExpiryWarnsAndAnExpiredOneIsRemoved()
 		{
 			var soon = new ScriptInfo { Code = "S201", ProductionName = "Soon Gone", ExpirationDate = DateTime.Today.AddDays(2).ToString("yyyy-MM-dd") };

@@ -62,7 +62,15 @@ namespace Xamarin.Forms.Platform.Android
 			DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
 			Registrar.RegisterAll(Array.Empty<Type>());
 			MessagingCenter.Subscribe<Page, AlertArguments>(typeof(AndroidPlatform), Page.AlertSignalName,
-				(page, alert) => Post(() => Alerts.Add(alert)));
+				(page, alert) =>
+				{
+					// As on a phone, a dialog can only be built on the main thread.
+					if (!IsMainThread)
+					{
+						throw new InvalidOperationException("an alert was shown off the main thread");
+					}
+					Post(() => Alerts.Add(alert));
+				});
 		}
 
 		internal static void Load(Application application)
