@@ -126,7 +126,7 @@ namespace priroVan
 			AppDataInitialized = true;
 			Console.WriteLine ("Initialize  RootPath: \n{0}\nCompany:{1}", PathRoot, CompanyNum);
 
-			string baseUrl = "http://ep.service.example/EP_Service.svc/";
+			string baseUrl = "https://ep.service.example/EP_Service.svc/";
 
 			PerusalInfo = new PerusalData (); // Do not move this statement
 

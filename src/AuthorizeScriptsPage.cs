@@ -408,9 +408,9 @@ namespace priroVan
                             }
                         });
                     };
-                    // This handler is attached each time DownloadInitialScripts runs with scripts
-                    // to download.
-                    cancelButton.Clicked += (sender, e) =>
+                    // Each run with scripts to download sets the command again, replacing the one
+                    // from an earlier run, so a click cancels once.
+                    cancelButton.Command = new Command(() =>
                     {
                         _downloadManager.SuspendDownload();
                         Device.BeginInvokeOnMainThread(() =>
@@ -421,7 +421,7 @@ namespace priroVan
                             }
                             CloseGenericPopup(false);
                         });
-                    };
+                    });
                     DownloadScript();
                 }
             }

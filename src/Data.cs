@@ -117,6 +117,7 @@ namespace priroVan
             catch (Exception ex)
             {
                 Utils.DisplayException(ex, "PD-001", step);
+                CloseDb();
             }
         }
 
@@ -172,7 +173,7 @@ namespace priroVan
             {
                 // Get the database data
                 cmd.CommandText = "SELECT * from Script order by Name  ";
-                SqliteDataReader r = cmd.ExecuteReader();
+                using SqliteDataReader r = cmd.ExecuteReader();
                 Scripts.Clear();
                 while (r.Read())
                 {

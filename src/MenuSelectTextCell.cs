@@ -39,6 +39,7 @@ namespace priroVan
 
         protected override void OnBindingContextChanged()
         {
+            base.OnBindingContextChanged();
             // The cast throws if the binding context is anything other than a SelectableItem.
             var data = (SelectableItem)this.BindingContext;
 

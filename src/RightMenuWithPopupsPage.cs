@@ -341,9 +341,8 @@ namespace priroVan
 
 				detailArea = value;
 
-				// Setting the detail area clears every child of MainPanel, including the menu, any
-				// popups and the spinner. The right menu is added again only through
-				// InitializeRightMenu, and only on its first call.
+				// Setting the detail area clears every child of MainPanel, including any popups. The
+				// right menu and the spinner, once made, are added back on top with their constraints.
 				while (MainPanel.Children.Count > 0)
 				   MainPanel.Children.RemoveAt(0);
 
@@ -379,6 +378,10 @@ namespace priroVan
 						   return parent.Height - BorderHideButton*2;
 					   })
 				  );
+				if (rightMenu != null)
+					((ICollection<View>)MainPanel.Children).Add(rightMenu);
+				if (ActIndicator != null)
+					((ICollection<View>)MainPanel.Children).Add(ActIndicator);
 			}
 		} /* DetailArea */
 
@@ -754,7 +757,7 @@ namespace priroVan
 			bot2.Command = new Command(() =>
 			{
 				string s = "";
-				if (PopupEntryView != null)
+				if (numLines == 1 && PopupEntryView != null)
 					s = PopupEntryView.Text;
 				else if (PopupEditorView != null)
 					s = PopupEditorView.Text;

@@ -161,7 +161,7 @@ namespace priroVan
 			using (SqliteCommand cmd = Connection.CreateCommand())
 			{
 				cmd.CommandText = "PRAGMA table_info(" + dt.Name + ")  ";
-				SqliteDataReader r = cmd.ExecuteReader();
+				using SqliteDataReader r = cmd.ExecuteReader();
 				while (r.Read())
 				{
 					fl.Add(r["Name"].ToString().ToUpper());
@@ -222,7 +222,7 @@ namespace priroVan
 			using (SqliteCommand cmd = Connection.CreateCommand())
 			{
 				cmd.CommandText = "SELECT Name  FROM sqlite_master where type='table'   ";
-				SqliteDataReader r = cmd.ExecuteReader();
+				using SqliteDataReader r = cmd.ExecuteReader();
 				while (r.Read())
 				{
 					tl.Add(r["Name"].ToString().ToUpper());
@@ -302,7 +302,7 @@ namespace priroVan
 			{
 				cmd.CommandText = "SELECT value from Settings where parameter = @Parameter  ";
 				cmd.Parameters.Add(new SqliteParameter("@Parameter", key));
-				SqliteDataReader r = cmd.ExecuteReader();
+				using SqliteDataReader r = cmd.ExecuteReader();
 				if (r.Read())
 				{
 					foundRecord = true;
@@ -352,7 +352,7 @@ namespace priroVan
 			{
 				cmd.CommandText = "SELECT value from Settings where parameter = @Parameter  ";
 				cmd.Parameters.Add(new SqliteParameter("@Parameter", key));
-				SqliteDataReader r = cmd.ExecuteReader();
+				using SqliteDataReader r = cmd.ExecuteReader();
 				if (r.Read())
 				{
 					ret = r["Value"].ToString();
@@ -381,7 +381,7 @@ namespace priroVan
 			{
 				cmd.CommandText = "select count(*) as cnt from settings   where Parameter = @Parameter ";
 				cmd.Parameters.Add(new SqliteParameter("@Parameter", tblname));
-				SqliteDataReader r = cmd.ExecuteReader();
+				using SqliteDataReader r = cmd.ExecuteReader();
 				if (r.Read())
 				{
 					n = int.Parse(r["cnt"].ToString());
@@ -409,7 +409,7 @@ namespace priroVan
 				{
 					cmd.CommandText = "select count(*) as cnt from settings   where Parameter = @Parameter ";
 					cmd.Parameters.Add(new SqliteParameter("@Parameter", tblname1));
-					SqliteDataReader r = cmd.ExecuteReader();
+					using SqliteDataReader r = cmd.ExecuteReader();
 					if (r.Read())
 					{
 						n = int.Parse(r["cnt"].ToString());
@@ -447,7 +447,7 @@ namespace priroVan
 			{
 				cmd.CommandText = "SELECT value from Settings where parameter = @Parameter  ";
 				cmd.Parameters.Add(new SqliteParameter("@Parameter", tblname));
-				SqliteDataReader r = cmd.ExecuteReader();
+				using SqliteDataReader r = cmd.ExecuteReader();
 				if (r.Read())
 				{
 					ret = r["Value"].ToString();

@@ -147,7 +147,7 @@ namespace priroVan
 
 			btn.BackgroundColor = bg;
 			btn.FontSize = 14;
-			btn.Text = btn.Text.ToUpper();
+			btn.Text = btn.Text?.ToUpper();
 			if (options != "TC")
 			{
 				btn.TextColor = Color.FromRgb(52, 152, 218);

@@ -363,8 +363,8 @@ namespace priroVan
 
             string includePath = "priroVan.SampleScripts." + ad.CurrentScriptCode + ".zip";
             Assembly assembly = typeof(ViewImagesPage).GetTypeInfo().Assembly;
-            Stream stream = assembly.GetManifestResourceStream(includePath);
-            Stream fileStream = File.Create(fname);
+            using Stream stream = assembly.GetManifestResourceStream(includePath);
+            using Stream fileStream = File.Create(fname);
             stream.CopyTo(fileStream);
             fileStream.Close();
         }
@@ -418,7 +418,8 @@ namespace priroVan
             {
                 // Each zip entry counts as one page. An unreadable archive gives 0 pages and sends
                 // the reader back to the script list.
-                PageCount = ZipFile.OpenRead(fileName).Entries.Count;
+                using (ZipArchive archive = ZipFile.OpenRead(fileName))
+                    PageCount = archive.Entries.Count;
             }
             catch (Exception)
             {
@@ -688,8 +689,9 @@ namespace priroVan
                 // when the script is reopened.
                 ad.PerusalInfo.PostScriptInfo(CurrentScript);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                DisplayAlert("Script Error", ex.Message, "OK");
             }
         }
 

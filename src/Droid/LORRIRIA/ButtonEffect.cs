@@ -55,7 +55,7 @@ namespace priroVan.Droid.LORRIRIA
                 if (args.PropertyName == "IsFocused")
                 {
                     // set new background color  
-                    if (((ColorDrawable)Control.Background).Color == backgroundColor)
+                    if ((Control.Background as ColorDrawable)?.Color == backgroundColor)
                         Control.SetBackgroundColor(Color.Black);
                     else
                         Control.SetBackgroundColor(backgroundColor);
