@@ -92,8 +92,8 @@ namespace Tests
 			init.Start();
 			init.Join();
 
-			Assert.IsType<priroVan.Droid.LORRIRIA.ButtonEffect>(Xamarin.Forms.Effect.Resolve("MyLines.ButtonEffect"));
-			Assert.IsType<priroVan.Droid.LORRIRIA.EntryEffect>(Xamarin.Forms.Effect.Resolve("MyLines.EntryEffect"));
+			Assert.IsType<priroVan.Droid.Effects.ButtonEffect>(Xamarin.Forms.Effect.Resolve("MyLines.ButtonEffect"));
+			Assert.IsType<priroVan.Droid.Effects.EntryEffect>(Xamarin.Forms.Effect.Resolve("MyLines.EntryEffect"));
 		}
 
 		[Fact]

@@ -2,7 +2,7 @@ using System;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
-using priroVan.Droid.LORRIRIA;
+using priroVan.Droid.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Button = Android.Widget.Button;
@@ -11,7 +11,7 @@ using Color = Android.Graphics.Color;
 [assembly: ResolutionGroupName("MyLines")]
 [assembly: ExportEffect(typeof(ButtonEffect), "ButtonEffect")]
 
-namespace priroVan.Droid.LORRIRIA
+namespace priroVan.Droid.Effects
 {
     /// <summary>
     /// Xamarin.Forms effect for a native Android Button: transparent background, centred text,

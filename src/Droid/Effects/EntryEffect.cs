@@ -2,13 +2,13 @@ using System;
 using Android.Graphics.Drawables;
 using Android.Views;
 using Android.Widget;
-using priroVan.Droid.LORRIRIA;
+using priroVan.Droid.Effects;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
 [assembly: ExportEffect(typeof(EntryEffect), "EntryEffect")]
 
-namespace priroVan.Droid.LORRIRIA
+namespace priroVan.Droid.Effects
 {
     /// <summary>
     /// Effect that gives an Android EditText the entry_bkgrd drawable as its background.
