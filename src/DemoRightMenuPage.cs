@@ -492,8 +492,8 @@ namespace priroVan {
 		public override void PopupIsComplete() {
 			// intercept (local) popup responses
 			Console.WriteLine("\nPopupComplete CloseType:{0} ID:{1} Text:{2}", PopupCloseType, PopupId, PopupSelText);
-			// Any close type other than 1 counts as a cancel, and no popup-specific handling runs.
-			if (PopupCloseType != 1) { ShowResult("Cancel Pressed"); return; }
+			// Any close type other than OK counts as a cancel, and no popup-specific handling runs.
+			if (PopupCloseType != PopupClose.OK) { ShowResult("Cancel Pressed"); return; }
 			switch (PopupId) {
 				case "SVC_URL":
 					ShowResult("New URL: " + PopupSelText);

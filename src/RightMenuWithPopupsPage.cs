@@ -404,8 +404,8 @@ namespace priroVan
 
 			}
 
-			if (PopupCloseType == -1)
-				PopupCloseType = 0;
+			if (PopupCloseType == PopupClose.Undefined)
+				PopupCloseType = PopupClose.Cancel;
 
 			// PopupIsComplete runs on every close, including the close-all from ShowRightMenu,
 			// even when no popup was open. Overrides should check PopupCloseType and PopupId.
@@ -473,9 +473,9 @@ namespace priroVan
 			// the close button is blocked at once.
 			Device.BeginInvokeOnMainThread(() =>
 			{
-                // -1 marks a popup that is still open. CloseGenericPopup turns an unchanged -1
-                // into 0, so closing without OK counts as a cancel.
-                PopupCloseType = -1;
+                // Undefined marks a popup that is still open. CloseGenericPopup turns an unchanged
+                // Undefined into Cancel, so closing without OK counts as a cancel.
+                PopupCloseType = PopupClose.Undefined;
                 PopupId = popupID;
 
 				Console.WriteLine("start of  MakeGenericPopup");
@@ -579,7 +579,7 @@ namespace priroVan
 			PopupSelId = sel.Id;
 			PopupSelText = sel.Title;
 			PopupSelRow = sel.SelPos;
-			PopupCloseType = 1;
+			PopupCloseType = PopupClose.OK;
 			CloseGenericPopup();
 		} /* SingleSelectItemChosen */
 
@@ -637,7 +637,7 @@ namespace priroVan
 						PopupSelText = PopupEntryView.Text;
 					else if (PopupEditorView != null)
 						PopupSelText = PopupEditorView.Text;
-					PopupCloseType = 1;
+					PopupCloseType = PopupClose.OK;
 
 					CloseGenericPopup();
 				}
@@ -649,7 +649,7 @@ namespace priroVan
 			bot2.Command = new Command(() =>
 			{
 				Console.WriteLine("Cancel Pressed");
-				PopupCloseType = 0;
+				PopupCloseType = PopupClose.Cancel;
 				CloseGenericPopup();
 			}
 			);
@@ -777,7 +777,7 @@ namespace priroVan
 				//if we got this far the user has entered good data
 				//The ValidateStringEntry has to show any errors
 				PopupSelText = s;
-				PopupCloseType = 1;
+				PopupCloseType = PopupClose.OK;
 
 				CloseGenericPopup();
 			}
@@ -788,7 +788,7 @@ namespace priroVan
 			bot1.Command = new Command(() =>
 			{
 				Console.WriteLine("Cancel Pressed");
-				PopupCloseType = 0;
+				PopupCloseType = PopupClose.Cancel;
 				CloseGenericPopup();
 			}
 			);

@@ -518,8 +518,8 @@ namespace priroVan
         {
             System.Console.WriteLine("\nPopupComplete CloseType:{0} ID:{1} Text:{2}", PopupCloseType, PopupId, PopupSelText);
 
-            // Only a close type of 1 acts on the popup. Any other close type discards the text.
-            if (PopupCloseType != 1)
+            // Only a close type of OK acts on the popup. Any other close type discards the text.
+            if (PopupCloseType != PopupClose.OK)
                 return;
 
             switch (PopupId)
