@@ -14,14 +14,10 @@ namespace priroVan
         public AboutPage()
         {
             string path = "";
-            string rs = "AboutUs.html";
             Title = "About";
 
             // Put Controls In A StackLayout
             StackLayout card = new StackLayout { Padding = 5 };
-            StackLayout lay = card;
-
-            string buildNo = "N/A";
 
             path = Utils.GetCompanyResource("AboutUs.html");
 
@@ -38,11 +34,11 @@ namespace priroVan
             wb.HorizontalOptions = LayoutOptions.FillAndExpand;
             wb.VerticalOptions = LayoutOptions.FillAndExpand;
 
-            lay.Children.Add(wb);
-            lay.Children.Add(lbl);
+            card.Children.Add(wb);
+            card.Children.Add(lbl);
 
             // Build The Page
-            Content = lay;
+            Content = card;
 
             // Links to http or https addresses open in the device browser instead of the web view,
             // and in-app navigation to local pages is left alone.

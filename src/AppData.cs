@@ -110,9 +110,8 @@ namespace priroVan
 			PathScripts = Path.Combine (PathRoot, "Scripts");
 			PathAudio = Path.Combine (PathRoot, "Audio");
 
-			string path = Path.Combine (PathRoot, "Scripts");
-			if (!Directory.Exists (path)) {
-				Directory.CreateDirectory (path);
+			if (!Directory.Exists (PathScripts)) {
+				Directory.CreateDirectory (PathScripts);
 			}
 
 			if (!Directory.Exists (PathAudio)) {
@@ -133,16 +132,16 @@ namespace priroVan
 			CheckForDeviceAppId ();
 			WebAccess.Instance.Init (DeviceOS, DeviceOSVersion, DeviceName, AppVersion, DeviceAppId, baseUrl);
 
-			DeveloperMode = (string)PerusalInfo.GetDataBaseSetting ("DeveloperMode", "", false) == "Y";
-			var url = (string)PerusalInfo.GetDataBaseSetting ("AlternateServiceUrl", "", false);
+			DeveloperMode = PerusalInfo.GetDataBaseSetting ("DeveloperMode", "", false) == "Y";
+			var url = PerusalInfo.GetDataBaseSetting ("AlternateServiceUrl", "", false);
 			if (url != "") {
 				WebAccess.Instance.ChangeBaseURL (url);
 			}
 
 			Console.WriteLine ("DevceAppId: {0}", DeviceAppId);
 
-			ShowPassword = (string)PerusalInfo.GetDataBaseSetting ("ShowPassword", "N", false) == "Y";
-			ShowAllSamples = (string)PerusalInfo.GetDataBaseSetting ("ShowAllSamples", "N", false) == "Y";
+			ShowPassword = PerusalInfo.GetDataBaseSetting ("ShowPassword", "N", false) == "Y";
+			ShowAllSamples = PerusalInfo.GetDataBaseSetting ("ShowAllSamples", "N", false) == "Y";
 
 			GetBrandedData ();
 
@@ -275,7 +274,7 @@ namespace priroVan
 			sUid = Android.OS.Build.Serial;
 
 			if (sUid == "" || sUid == "unknown") {
-				sUid = (string)PerusalInfo.GetDataBaseSetting ("DeviceAppId", "", false);
+				sUid = PerusalInfo.GetDataBaseSetting ("DeviceAppId", "", false);
 
 				if (sUid == "") {
 					sUid = System.Guid.NewGuid ().ToString ();
@@ -300,7 +299,7 @@ namespace priroVan
 			sUid = Android.OS.Build.Serial;
 
 			if (sUid == "" || sUid == "unknown") {
-				sUid = (string)PerusalInfo.GetDataBaseSetting ("DeviceAppId", "", false);
+				sUid = PerusalInfo.GetDataBaseSetting ("DeviceAppId", "", false);
 				if (sUid != "") {
 					PerusalInfo.SetDataBaseSetting ("DeviceAppId", "", false);
 				}

@@ -133,7 +133,6 @@ namespace priroVan
 				VerticalOptions = LayoutOptions.Start,
 				BackgroundColor = Color.White
 			};
-			StackLayout lay = card;
 
 			// With no scripts and no samples, only a prompt and a button that runs the menu
 			// refresh are shown.
@@ -157,8 +156,8 @@ namespace priroVan
 						ad.LeftMenu.Selected("mnuRefresh");
 					})
 				};
-				lay.Children.Add(noScriptLabel);
-				lay.Children.Add(refreshButton);
+				card.Children.Add(noScriptLabel);
+				card.Children.Add(refreshButton);
 
 			}
 			else
@@ -224,15 +223,15 @@ namespace priroVan
 					{
 						Text = expire
 					};
-					lay.Children.Add(label);
+					card.Children.Add(label);
 				}
 
-				lay.Children.Add(ScriptList);
+				card.Children.Add(ScriptList);
 
 			}
 
 			// Set Page Detail Area
-			DetailArea = lay;
+			DetailArea = card;
 		}
 
         /// <summary>

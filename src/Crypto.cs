@@ -21,8 +21,6 @@ namespace priroVan
 		/// <param name="password">Password.</param>
 		public static string Encrypt (string input, string password)
 		{
-			var alg = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm (SymmetricAlgorithm.AesCbcPkcs7);
-
 			byte[] initializationVector = CreateInitializationVector ();
 
 			ICryptographicKey key = CreateKey (password);
@@ -39,8 +37,6 @@ namespace priroVan
 		/// <param name="password">Password.</param>
 		public static byte[] Encrypt (byte[] input, string password)
 		{
-			var alg = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm (SymmetricAlgorithm.AesCbcPkcs7);
-
 			byte[] initializationVector = CreateInitializationVector ();
 
 			ICryptographicKey key = CreateKey (password);
@@ -106,7 +102,6 @@ namespace priroVan
 		/// <returns>The initialization vector.</returns>
 		private static byte[] CreateInitializationVector ()
 		{
-			var alg = WinRTCrypto.SymmetricKeyAlgorithmProvider.OpenAlgorithm (SymmetricAlgorithm.AesCbcPkcs7);
 			// Will use same IV for simplicity
 			var iv = WinRTCrypto.CryptographicBuffer.CreateFromByteArray (Encoding.UTF8.GetBytes ("0562478782347659"));
 

@@ -50,7 +50,7 @@ namespace priroVan
                 if (data.RowImg != null)
                 {
                     icon.WidthRequest = 20;
-                    icon.Source = (string) data.RowImg;
+                    icon.Source = data.RowImg;
                 }
 
                 name.Text = data.Title;

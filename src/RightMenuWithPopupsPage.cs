@@ -558,7 +558,6 @@ namespace priroVan
 
 				CloseMenuButton.IsVisible = true;
 
-				var platform = Device.OS;
 				MainPanel.ForceLayout();
 
 			});
@@ -719,7 +718,7 @@ namespace priroVan
 
 			// A single line gets 140 units, and each extra line adds 30. For 3 lines that is 140 +
 			// 60 = 200.
-			int popupHeight = 150 - 10;
+			int popupHeight = 140;
 
 			if (numLines > 1)
 				popupHeight += (numLines - 1) * 30;
@@ -797,9 +796,7 @@ namespace priroVan
 			Utils.FormatButton(bot1, Color.White, "");
 
 			//short delay before the entry gets the focus again
-			DateTime dt4 = DateTime.Parse("2015-01-01 00:00:00.000");
-			DateTime dt5 = DateTime.Parse("2015-01-01 00:00:00.100");
-			TimeSpan interval = dt5.Subtract(dt4);
+			TimeSpan interval = TimeSpan.FromMilliseconds(100);
 
 			if (numLines == 1)
 			{

@@ -73,11 +73,10 @@ namespace priroVan
 		public static string GetFileAsEncodedString (string fileName)
 		{
 			string encodedData = "";
-			string fn = fileName;
-			if (File.Exists (fn)) {
+			if (File.Exists (fileName)) {
 
 				// convert file to byte array, and then to base64
-				using (FileStream f = new FileStream(fn, FileMode.Open)) {
+				using (FileStream f = new FileStream(fileName, FileMode.Open)) {
 					byte[] bytes = new byte[f.Length];
 					int rr = f.Read (bytes, 0, (int)f.Length);
 					encodedData = Convert.ToBase64String (bytes);
@@ -302,8 +301,6 @@ namespace priroVan
 						string destFileName = AppData.Instance.PathScripts + "/" + mediaFileName;
 						System.Console.WriteLine("destFileName : " + destFileName);
 						using var fileStream = new FileStream(destFileName, FileMode.Create, FileAccess.Write);
-						var fs = fileStream.Length;
-
 						using (Stream responseStream = await httpResponse.Content.ReadAsStreamAsync())
 						{
 							var buffer = new byte[4096];

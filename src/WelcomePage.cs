@@ -32,7 +32,6 @@ namespace priroVan
         {
             // Put Controls In A StackLayout
             StackLayout card = new StackLayout { Padding = 10, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
-            StackLayout lay = card;
 
             testCreateImageButton = new Button()
             {
@@ -41,10 +40,10 @@ namespace priroVan
                 VerticalOptions = LayoutOptions.Start
             };
 
-            lay.Children.Add(testCreateImageButton);
+            card.Children.Add(testCreateImageButton);
 
             // Set Page Detail Area
-            DetailArea = lay;
+            DetailArea = card;
 
         }
 
