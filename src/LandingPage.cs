@@ -17,7 +17,7 @@ namespace priroVan
 		{
 			this.Title = "Welcome";
 
-			BuildPagePayout ();
+			BuildPageLayout ();
 		}
 
 		protected override void OnAppearing ()
@@ -28,7 +28,7 @@ namespace priroVan
 
 
 
-		private void BuildPagePayout ()
+		private void BuildPageLayout ()
 		{
 			var al = new RelativeLayout () {
 				VerticalOptions = LayoutOptions.FillAndExpand,

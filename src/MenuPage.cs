@@ -107,7 +107,7 @@ namespace priroVan
     /// </summary>
     public class MenuPage : ContentPage
     {
-        private MasterDetailPage Master;
+        private MasterDetailPage MasterDetail;
         private AppData ad;
 
         private TableView MainTableView;
@@ -173,7 +173,7 @@ namespace priroVan
         public MenuPage(MasterDetailPage masterDetailPage)
         {
             ad = AppData.Instance;
-            Master = masterDetailPage;
+            MasterDetail = masterDetailPage;
             Title = "e-scripts";
 
             Icon = "slideout.png";
@@ -371,9 +371,9 @@ namespace priroVan
                 NavPage.BarBackgroundColor = AppData.ColorNavTint;
                 NavPage.BarTextColor = AppData.ColorNavBarText;
 
-                Master.Detail = NavPage;
+                MasterDetail.Detail = NavPage;
                 // Closes the popover menu after switching pages.
-                Master.IsPresented = false;
+                MasterDetail.IsPresented = false;
 
             }
         }

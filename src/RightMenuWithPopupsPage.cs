@@ -48,7 +48,7 @@ namespace priroVan
 		int BorderPopup = 1;
 
 		string TipsHtmlFile = "";
-		Label Label1;
+		Label TestingLabel;
 		FunctionOneStringParameter ValidateStringEntry = null;
 		public FunctionWithNoParameters RightMenuPressedAction = null;
 		ActivityIndicator ActIndicator = null; 
@@ -294,10 +294,10 @@ namespace priroVan
 
 
 			//the label is for testing so the display shows a label
-			Label1 = new Label {Text="\nIn the Default RightMenuWithPopupsPage constructor ", HorizontalOptions = LayoutOptions.CenterAndExpand}; 
+			TestingLabel = new Label {Text="\nIn the Default RightMenuWithPopupsPage constructor ", HorizontalOptions = LayoutOptions.CenterAndExpand}; 
 
 			//add the testing label. It is replaced when the detail area is set.
-			MainPanel.Children.Add(Label1,
+			MainPanel.Children.Add(TestingLabel,
 									Constraint.Constant(10),
 									Constraint.Constant(0),
 									Constraint.RelativeToParent((parent) =>
@@ -328,7 +328,7 @@ namespace priroVan
 			CurrentPageWidth = box.Width;
 			CurrentPageHeight = box.Height;
 
-			Label1.Text = string.Format("Screen size:{0} × {1}", Width, Height);
+			TestingLabel.Text = string.Format("Screen size:{0} × {1}", Width, Height);
 		} /* OnPageSizeChanged */
 
 
@@ -622,14 +622,14 @@ namespace priroVan
 									}),
 									Constraint.Constant(30));
 
-			Button bot1, bot2;
-			bot1 = null;
+			Button okButton, cancelButton;
+			okButton = null;
 			if (multiSelect)
 			{
-				bot1 = new Button { Text = "OK" };
-				bot1.IsEnabled = true;
+				okButton = new Button { Text = "OK" };
+				okButton.IsEnabled = true;
 
-				bot1.Command = new Command(() =>
+				okButton.Command = new Command(() =>
 				{
 					Console.WriteLine("OK Pressed");
 					if (PopupEntryView != null)
@@ -643,9 +643,9 @@ namespace priroVan
                 );
 			}
 
-			bot2 = new Button { Text = "Cancel" };
-			bot2.IsEnabled = true;
-			bot2.Command = new Command(() =>
+			cancelButton = new Button { Text = "Cancel" };
+			cancelButton.IsEnabled = true;
+			cancelButton.Command = new Command(() =>
 			{
 				Console.WriteLine("Cancel Pressed");
 				PopupCloseType = PopupClose.Cancel;
@@ -654,9 +654,9 @@ namespace priroVan
 			);
 
 			if (multiSelect)
-				SetupBottomButtons(popupPanel, 200, bot1, bot2);
+				SetupBottomButtons(popupPanel, 200, okButton, cancelButton);
 			else
-				SetupBottomButtons(popupPanel, widthReq, bot2);
+				SetupBottomButtons(popupPanel, widthReq, cancelButton);
 
 			ListView lv = new ListView
 			{
@@ -751,9 +751,9 @@ namespace priroVan
 									}),
 									Constraint.Constant(30));
 
-			Button bot2 = new Button { Text = "OK" };
-			bot2.IsEnabled = true;
-			bot2.Command = new Command(() =>
+			Button okButton = new Button { Text = "OK" };
+			okButton.IsEnabled = true;
+			okButton.Command = new Command(() =>
 			{
 				string s = "";
 				if (numLines == 1 && PopupEntryView != null)
@@ -782,9 +782,9 @@ namespace priroVan
 			}
 		);
 
-			Button bot1 = new Button { Text = "Cancel" };
-			bot1.IsEnabled = true;
-			bot1.Command = new Command(() =>
+			Button cancelButton = new Button { Text = "Cancel" };
+			cancelButton.IsEnabled = true;
+			cancelButton.Command = new Command(() =>
 			{
 				Console.WriteLine("Cancel Pressed");
 				PopupCloseType = PopupClose.Cancel;
@@ -792,8 +792,8 @@ namespace priroVan
 			}
 			);
 
-			Utils.FormatButton(bot2, Color.White, "");
-			Utils.FormatButton(bot1, Color.White, "");
+			Utils.FormatButton(okButton, Color.White, "");
+			Utils.FormatButton(cancelButton, Color.White, "");
 
 			//short delay before the entry gets the focus again
 			TimeSpan interval = TimeSpan.FromMilliseconds(100);
@@ -868,7 +868,7 @@ namespace priroVan
 			// buttons and frame use 260.
 			if (widthReq < 260)
 				widthReq = 260;
-			SetupBottomButtons(popupPanel, widthReq, bot2, bot1);
+			SetupBottomButtons(popupPanel, widthReq, okButton, cancelButton);
 
 			MakeGenericPopup(popupID, popupPanel,
 							 widthReq,

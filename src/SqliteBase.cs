@@ -235,8 +235,8 @@ namespace priroVan
 				string tname = tab.Name.ToUpper();
 				if (tl.IndexOf(tname) >= 0)
 				{
-					bool l1 = UpdateFields(tab);
-					if (l1)
+					bool fieldsAdded = UpdateFields(tab);
+					if (fieldsAdded)
 					{
 						didChange = true;
 					}
