@@ -88,8 +88,7 @@ namespace priroVan
         AppData ad = AppData.Instance;
 
         /// <summary>
-        /// Each step value names the stage reported if an exception occurs. If an exception occurs,
-        /// CloseDb is not reached on this path.
+        /// Each step value names the stage reported if an exception occurs.
         /// </summary>
         public PerusalData()
         {

@@ -15,10 +15,10 @@ namespace priroVan
     public class TableField
     {
         public string Name;
+        public string Type; // T - Text, I - Integer, F - Float
         /// <summary>
         /// Primary holds "Y" or "N".
         /// </summary>
-        public string Type; // T - Text, I - Integer, F - Float
         public string Primary;
 
         public TableField()
