@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Job 9: the Demo Right Menu page, reached in developer mode.</summary>
+	/// <summary>The Demo Right Menu page, reached in developer mode.</summary>
 	public class DemoRightMenuTests
 	{
 		static string[] OnDemoPage(params string[] commands) =>

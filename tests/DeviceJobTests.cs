@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Jobs 1 to 9: the app on the device stand-in, with no service.</summary>
+	/// <summary>The app on the device stand-in, with no service.</summary>
 	public class DeviceJobTests
 	{
 		[Fact]

@@ -50,7 +50,7 @@ namespace Tests
 		}
 	}
 
-	/// <summary>Jobs 10 to 15: registration, a registered device, downloads, the server check, expiry and bad files.</summary>
+	/// <summary>Registration, a registered device, downloads, the server check, expiry and bad files.</summary>
 	public class ServiceJobTests : IClassFixture<Service>
 	{
 		readonly Service service;
